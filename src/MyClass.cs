@@ -147,15 +147,13 @@ namespace PointsAdd
 				// how close a click must be.
 				GetPixelDistance();
 				 
-				CamBamUI.MainUI.UndoBuffer.AddUndoPoint("Insert Point");
-				CamBamUI.MainUI.UndoBuffer.Add(nearpoly);
-				CamBamUI.MainUI.UndoBuffer.Add(Temp_pointlist);
-
-				 
-				// Clicks farther than the tolerance from the line are ignored, although an undo
-				// point has already been recorded for them.
+				// Clicks farther than the tolerance from the line are ignored, and record no undo point.
 				if (vect.Length < PixelDistance)
 				{
+					CamBamUI.MainUI.UndoBuffer.AddUndoPoint("Insert Point");
+					CamBamUI.MainUI.UndoBuffer.Add(nearpoly);
+					CamBamUI.MainUI.UndoBuffer.Add(Temp_pointlist);
+
 					nearpoly.InsertPoint(nearest3f, 0);
 
 

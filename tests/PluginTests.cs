@@ -48,7 +48,8 @@ public class PluginTests
 	{
 		Queue<Action> queue = new Queue<Action>(steps);
 		Timer timer = new Timer { Interval = 20 };
-		timer.Tick += (s, e) => queue.Dequeue()();
+		// A tick waits until the loop has armed the point select again: two may fall in one DoEvents.
+		timer.Tick += (s, e) => { if (view.CurrentEditMode != null) queue.Dequeue()(); };
 		timer.Start();
 		start();
 		timer.Stop();
@@ -94,6 +95,7 @@ public class PluginTests
 		Assert.Equal(new[] { 0.0, 50, 100, 100 }, line.Points.Select(item => item.Point.X));
 		Assert.Equal(new[] { new Point3F(50, 0, 0) }, circles);
 		Assert.Equal("1 Point Added\nDuplicate Point Not Added\n", log.ToString().Replace("\r", ""));
+		Assert.Equal(new[] { "Poly Add Points", "Insert Point", "Insert Point" }, ui.UndoBuffer.UndoPoints.Select(point => point.Key));
 	}
 
 	[Fact]
