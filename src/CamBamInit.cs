@@ -19,7 +19,6 @@ namespace PointsAdd
 		public static void InitPlugin(CamBamUI ui)
 		{
 			string strText = "Poly Add Points";
-			new Control();
 			ToolStripMenuItem pPointsItem = new ToolStripMenuItem();
 
 			pPointsItem.Text = strText;
