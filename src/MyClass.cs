@@ -259,9 +259,9 @@ namespace PointsAdd
 			foreach (Entity ent in view.SelectedEntities)
 			{
 				Polyline pl = ent as Polyline;
-				foreach (PolylineItem sjf in pl.Points)
+				foreach (PolylineItem item in pl.Points)
 				{
-					tpl2.Points.Add(sjf.Point);
+					tpl2.Points.Add(item.Point);
 				}
 			}
 			myfile.Add(tpl2);
