@@ -23,7 +23,7 @@ namespace PointsAdd
 		private Point3F nearest3f, pt1;
 		private Vector2F nearestNormal; 
 		private double PixelDistance;
-		private PointList tpl2 = new PointList();
+		private PointList Existing_pointlist = new PointList();
 
 		private Mypointlist Temp_pointlist = new Mypointlist();
 		bool Quit;
@@ -131,7 +131,7 @@ namespace PointsAdd
 		{
 			Quit = true;
 			myfile.RemovePrimitive(Temp_pointlist);
-			myfile.RemovePrimitive(tpl2);
+			myfile.RemovePrimitive(Existing_pointlist);
 			CamBamConfig.Defaults.SnapToPoints = SnapToPoints_State;
 			view.RefreshView();
 			ThisApplication.TopWindow.MainMenuStrip.Enabled = true;
@@ -178,16 +178,16 @@ namespace PointsAdd
 							nearpoly.Update();
 							// The deleted vertex is also removed from both marker lists, so no
 							// marker remains at its old position.
-							if ((locpos2 = getlocation3(nearest3f, Temp_pointlist)) != -1)
+							if ((locpos2 = getlistlocation(nearest3f, Temp_pointlist)) != -1)
 							{ 
 							 	Temp_pointlist.Points.RemoveAt(locpos2);
 								Temp_pointlist.Update();
 							}
 							 
-							if ((locpos3 = getlocation3(nearest3f, tpl2)) != -1)
+							if ((locpos3 = getlistlocation(nearest3f, Existing_pointlist)) != -1)
 							{ 
-							 	tpl2.Points.RemoveAt(locpos3);
-								tpl2.Update();
+							 	Existing_pointlist.Points.RemoveAt(locpos3);
+								Existing_pointlist.Update();
 							}
 
 							// A polyline left with no vertices is removed from the drawing.
@@ -223,7 +223,7 @@ namespace PointsAdd
 			} return -1;
 		}
 
-		private int getlocation3(Point3F locpoint , PointList locplist)
+		private int getlistlocation(Point3F locpoint , PointList locplist)
 		{
 			for (int i = 0; i < locplist.Points.Count; i++)
 			{
@@ -251,8 +251,8 @@ namespace PointsAdd
 			PixelDistance = pt2.X - pt1.X;
 		}
 		/// <summary>
-		/// Copies the current vertices into tpl2 as markers. tpl2 is never cleared, so after a
-		/// delete the markers come only from the removal handling.
+		/// Copies the current vertices into Existing_pointlist as markers. Existing_pointlist is never
+		/// cleared, so after a delete the markers come only from the removal handling.
 		/// </summary>
 		public void DisplayExistingPoints()
 		{ 
@@ -261,10 +261,10 @@ namespace PointsAdd
 				Polyline pl = ent as Polyline;
 				foreach (PolylineItem item in pl.Points)
 				{
-					tpl2.Points.Add(item.Point);
+					Existing_pointlist.Points.Add(item.Point);
 				}
 			}
-			myfile.Add(tpl2);
+			myfile.Add(Existing_pointlist);
 			view.RefreshView();
 		}
 	}
